@@ -2,16 +2,13 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Zxenlib;
 using Zxenlib.GameState;
 using Zxenlib.Graphics;
-using Zxenlib.Graphics.Cameras;
 using Zxenlib.UI;
-using Zxenlib.UI.UiElements;
 
 namespace LudumDare33.States
 {
