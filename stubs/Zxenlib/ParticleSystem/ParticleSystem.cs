@@ -9,7 +9,8 @@ namespace Zxenlib.ParticleSystem
 {
     /// <summary>
     /// Bursts of count particles from its object's position, each a random one of the sprites,
-    /// flying at a random velocity in the set ranges for ParticleTimeToLive seconds.
+    /// flying at a random velocity in the set ranges for ParticleTimeToLive seconds. The position
+    /// given at construction is not kept: the object moves, and each burst starts where it is then.
     /// </summary>
     public class ParticleSystem : ObjectComponent
     {
