@@ -65,8 +65,7 @@ namespace Zxenlib
                 {
                     if (_solid[x, y])
                     {
-                        _tile.DestinationRect = new Rectangle(x * PixelWidth, y * PixelHeight, PixelWidth, PixelHeight);
-                        _tile.Draw(spriteBatch, 0f, 0f);
+                        _tile.Draw(spriteBatch, new Rectangle(x * PixelWidth, y * PixelHeight, PixelWidth, PixelHeight));
                     }
                 }
             }

@@ -69,6 +69,12 @@ namespace Zxenlib.Graphics
         {
             spriteBatch.Draw(Texture, DestinationRect, SourceRect, Color.White, rotation, Vector2.Zero, SpriteEffects, layerDepth);
         }
+
+        internal void Draw(SpriteBatch spriteBatch, Rectangle destination)
+        {
+            DestinationRect = destination;
+            Draw(spriteBatch, 0f, 0f);
+        }
     }
 
     public static class Primitives

@@ -104,9 +104,8 @@ namespace Zxenlib.ParticleSystem
             foreach (Particle particle in _particles)
             {
                 Rectangle source = particle.Sprite.SourceRect;
-                particle.Sprite.DestinationRect = new Rectangle((int)particle.Position.X - source.Width / 2, (int)particle.Position.Y - source.Height / 2,
-                                                                source.Width, source.Height);
-                particle.Sprite.Draw(spriteBatch, 0f, 0f);
+                particle.Sprite.Draw(spriteBatch, new Rectangle((int)particle.Position.X - source.Width / 2, (int)particle.Position.Y - source.Height / 2,
+                                                                source.Width, source.Height));
             }
             spriteBatch.End();
         }

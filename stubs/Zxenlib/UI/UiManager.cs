@@ -98,12 +98,6 @@ namespace Zxenlib.UI
             Size = new Vector2(sprite.SourceRect.Width, sprite.SourceRect.Height);
             return sprite;
         }
-
-        protected static void DrawSprite(SpriteBatch spriteBatch, Sprite sprite, Rectangle destination)
-        {
-            sprite.DestinationRect = destination;
-            sprite.Draw(spriteBatch, 0f, 0f);
-        }
     }
 
     /// <summary>
@@ -134,7 +128,7 @@ namespace Zxenlib.UI
 
         internal override void Draw(SpriteBatch spriteBatch)
         {
-            DrawSprite(spriteBatch, _hovered ? _hoverSprite : _sprite, Bounds);
+            (_hovered ? _hoverSprite : _sprite).Draw(spriteBatch, Bounds);
         }
     }
 
@@ -177,7 +171,7 @@ namespace Zxenlib.UI
 
         internal override void Draw(SpriteBatch spriteBatch)
         {
-            DrawSprite(spriteBatch, _sprite, Bounds);
+            _sprite.Draw(spriteBatch, Bounds);
         }
     }
 
@@ -201,8 +195,8 @@ namespace Zxenlib.UI
         internal override void Draw(SpriteBatch spriteBatch)
         {
             float fraction = BaseValue > 0 ? MathHelper.Clamp(CurrentValue / BaseValue, 0f, 1f) : 0f;
-            DrawSprite(spriteBatch, _base, Bounds);
-            DrawSprite(spriteBatch, _overlay, new Rectangle(Bounds.X, Bounds.Y, (int)(Bounds.Width * fraction), Bounds.Height));
+            _base.Draw(spriteBatch, Bounds);
+            _overlay.Draw(spriteBatch, new Rectangle(Bounds.X, Bounds.Y, (int)(Bounds.Width * fraction), Bounds.Height));
         }
     }
 }
