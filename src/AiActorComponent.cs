@@ -260,8 +260,7 @@ namespace LudumDare33
                 this._cooldownTimer += deltaTime;
 
                 // The attack state ends once AttackTime passes. _attackTimer also runs between
-                // attacks, so the first attack can end early when the timer was already partly
-                // used up.
+                // attacks, so it is reset when an attack starts.
                 if (this._attackTimer >= this.AttackTime)
                 {
                     this._isAttacking = false;
@@ -352,6 +351,7 @@ namespace LudumDare33
                     this._isAttacking = true;
                     _didAttack = false;
                     this._cooldownTimer = 0;
+                    this._attackTimer = 0;
 
                     int sound = ZxGame.Instance.Random.Next(1, 3);
                     SFXManager.Instance.PlayEffect("hit" + sound);
@@ -379,6 +379,7 @@ namespace LudumDare33
                     this._isAttacking = true;
                     _didAttack = false;
                     this._cooldownTimer = 0;
+                    this._attackTimer = 0;
                     int sound = ZxGame.Instance.Random.Next(1, 3);
                     SFXManager.Instance.PlayEffect("gunshot" + sound);
                 }
