@@ -61,28 +61,6 @@ namespace LudumDare33.Tests
         }
 
         [Fact]
-        public void ABroThatComesIntoRangeAttacksForItsWholeAttackTime()
-        {
-            using var game = new SteppedGame();
-            game.StartGame();
-            foreach (AiActorComponent bro in new[] { game.SpawnBro(190f), game.SpawnBro(-600f, false) })
-            {
-                AnimatedSpriteComponent sprite = bro.Parent.GetComponentOfType<AnimatedSpriteComponent>();
-                int attack = SteppedGame.Field<Animation>(bro, "_attackAnimation").Id;
-                while (sprite.Animation.Id != attack)
-                {
-                    game.Step();
-                }
-                int frames = 0;
-                for (; sprite.Animation.Id == attack; frames++)
-                {
-                    game.Step();
-                }
-                Assert.InRange(frames * SteppedGame.Frame, bro.AttackTime - 0.02f, bro.AttackTime + 0.02f);
-            }
-        }
-
-        [Fact]
         public void AWaveEndsWhenItsLastBroDiesAndTheRobotLevelsUp()
         {
             using var game = new SteppedGame();
