@@ -97,7 +97,7 @@ namespace LudumDare33
         float _atkCooldown = 1;
 
         float _meleeAttackRange = 60;
-        float _ragedAttackRange = 250;
+        float _rangedAttackRange = 250;
 
         /// <summary>
         /// Reset when an attack starts and set after damage is dealt, so a swing lasting several
@@ -361,7 +361,7 @@ namespace LudumDare33
             {
                 // Ranged enemies stop at 250 and move 1.5 times faster than melee ones, which stop
                 // at 60.
-                if (distance > _ragedAttackRange)
+                if (distance > _rangedAttackRange)
                 {
                     if (this._target.Transform.Position.X < this._parentTransform.Position.X)
                     {
@@ -374,7 +374,7 @@ namespace LudumDare33
                 }
 
                 //Attack
-                if ((distance <= _ragedAttackRange) && _cooldownTimer >= _atkCooldown && !_isAttacking)
+                if ((distance <= _rangedAttackRange) && _cooldownTimer >= _atkCooldown && !_isAttacking)
                 {
                     this._isAttacking = true;
                     _didAttack = false;

@@ -51,7 +51,7 @@ namespace LudumDare33
         /// Creates a game object carrying a Building; the name records the position that was passed
         /// in.
         /// </summary>
-        public static GameObject BuildingFactor(Vector2 position, int building)
+        public static GameObject BuildingFactory(Vector2 position, int building)
         {
             GameObject go = GameObject.Create("Building at " + position.X + "," + position.Y);
             Building b = new Building(go,building,position);

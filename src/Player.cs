@@ -39,7 +39,7 @@ namespace LudumDare33
         public float MeleeCooldownTimer;
         // --damagespawner
         private bool _damageSpawnerSpawned;
-        private float _rangeAtacckTime = 0.3f;
+        private float _rangeAttackTime = 0.3f;
         private float _rangeTimer;
         public float RangeCooldown = 1f;
         public float RangeCooldownTimer;
@@ -111,7 +111,7 @@ namespace LudumDare33
             rangeList.Add("RangeAttack_2");
             rangeList.Add("RangeAttack_3");
             _rangeAttackAnimation = Animation.AnimationFactory(rangeList, "robot", 0.1f, 1, false);
-            _rangeAtacckTime = _rangeAttackAnimation.AnimationTime;
+            _rangeAttackTime = _rangeAttackAnimation.AnimationTime;
 
             List<string> meleeList = new List<string>();
             meleeList.Add("MeleeAttack_0");
@@ -220,7 +220,7 @@ namespace LudumDare33
                     if (_isRange)
                     {
                         _rangeTimer += deltaTime;
-                        if (_rangeTimer >= _rangeAtacckTime)
+                        if (_rangeTimer >= _rangeAttackTime)
                         {
                             Vector2 pos = new Vector2(Transform.Bounds.Right, Transform.Position.Y);
                             if (_facing < 0)
@@ -329,8 +329,8 @@ namespace LudumDare33
                 _isAttacking = true;
                 _attackTimer = 0f;
                 _isRange = true;
-                AttackTime = _rangeAtacckTime;
-                _rangeTimer = _rangeAtacckTime;
+                AttackTime = _rangeAttackTime;
+                _rangeTimer = _rangeAttackTime;
                 RangeCooldownTimer = 0f;
                 SFXManager.Instance.PlayEffect("shot1");
             }

@@ -143,7 +143,7 @@ namespace LudumDare33
             if (Input.GetKeyDown(Keys.OemPeriod))
             {
 
-                ToggleVolue();
+                ToggleVolume();
             }
         }
 
@@ -178,8 +178,8 @@ namespace LudumDare33
             Effects.Clear();
         }
 
-        #region Untility
-        private void ToggleVolue()
+        #region Utility
+        private void ToggleVolume()
         {
             // The state is read from music volume only; unmuting sets both to 0.2, not to the
             // earlier levels.
@@ -194,7 +194,7 @@ namespace LudumDare33
                 MediaPlayer.Volume = 0.2f;
             }
         }
-        #endregion Untility
+        #endregion Utility
 
         #endregion Methods
 

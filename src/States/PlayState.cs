@@ -79,7 +79,7 @@ namespace LudumDare33.States
             {
                 // Spacing is integer division: 2250 px with bc 7 gives 321 px steps, each building
                 // offset 106 px, near half a 213 slot. Random.Next(0,3) picks type 0, 1 or 2.
-                Building.BuildingFactor(new Vector2((pixelwidth / bc * i) + 106, 0),ZxGame.Instance.Random.Next(0,3));
+                Building.BuildingFactory(new Vector2((pixelwidth / bc * i) + 106, 0),ZxGame.Instance.Random.Next(0,3));
             }
         }
 
