@@ -19,13 +19,13 @@ namespace LudumDare33
         /// constructor
         /// </summary>
         /// <param name="parent">parent of 'this'.</param>
-        public AiActorComponent(GameObject parent, GameObject Player, bool isMelee)
+        public AiActorComponent(GameObject parent, GameObject player, bool isMelee)
             : base(parent)
         {
 
             _parentTransform = parent.Transform;
             this.IsMelee = isMelee;
-            this._target = Player;            
+            this._target = player;            
             // Random.Next's upper bound is exclusive, so each enemy jumps every 5 to 59 seconds;
             // the spread keeps a crowd from jumping in unison.
             this._thisRandomJumpTime = ZxGame.Instance.Random.Next(5, 60);

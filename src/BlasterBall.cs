@@ -101,9 +101,9 @@ namespace LudumDare33
             rangedAttack.Transform.Position = position;
             // Like the melee factory, the PhysicsComponent must be added before BlasterBall so
             // Initialize can find it.
-            var _physics = new PhysicsComponent(rangedAttack, World.Instance);
-            _physics.ApplyGravity = false;
-            rangedAttack.AddComponent(_physics);
+            var physics = new PhysicsComponent(rangedAttack, World.Instance);
+            physics.ApplyGravity = false;
+            rangedAttack.AddComponent(physics);
             rangedAttack.AddComponent(new BlasterBall(rangedAttack, creator, direction));
             rangedAttack.Tag = "projectile";
 

@@ -12,25 +12,25 @@ namespace LudumDare33
             : base(parent)
         {
             // Any index other than 0 to 2 falls back to Building_1.
-            String building2 = "";
+            String spriteName = "";
 
             switch (building)
             {
                 case 0:
-                    building2 = "Building_0";
+                    spriteName = "Building_0";
                     break;
                 case 1:
-                    building2 = "Building_1";
+                    spriteName = "Building_1";
                     break;
                 case 2:
-                    building2 = "Building_2";
+                    spriteName = "Building_2";
                     break;
                 default:
-                    building2 = "Building_1";
+                    spriteName = "Building_1";
                     break;
             }
 
-            this._spritecomp = new SpriteComponent(parent, building2, "buildings", 1, 0, 0);
+            this._spritecomp = new SpriteComponent(parent, spriteName, "buildings", 1, 0, 0);
             this.Parent.AddComponent(this._spritecomp);
 
             // Positions the building from its half height, so this assumes the position is the

@@ -23,22 +23,22 @@ namespace LudumDare33
 			base.LateUpdate (gameTime);
 			if (player != null) {
 
-				Vector2 v2 = new Vector2 (player.Transform.Position.X, player.Transform.Position.Y);
+				Vector2 centre = player.Transform.Position;
 				// Clamp the centre so the view never shows past the left edge (x = 0) or the right
 				// edge (world width in pixels).
-				if(v2.X <= _thisCamera.Bounds.Width / 2)
+				if(centre.X <= _thisCamera.Bounds.Width / 2)
 				{
-					v2.X = _thisCamera.Bounds.Width / 2;
+					centre.X = _thisCamera.Bounds.Width / 2;
 				}
 
 				// With a 1024 wide view, the centre stays between 512 and the world width minus
 				// 512.
-				if (v2.X >= World.Instance.Width*World.Instance.PixelWidth - _thisCamera.Bounds.Width/2)
+				if (centre.X >= World.Instance.Width*World.Instance.PixelWidth - _thisCamera.Bounds.Width/2)
 				{
-					v2.X = World.Instance.Width*World.Instance.PixelWidth - _thisCamera.Bounds.Width/2;
+					centre.X = World.Instance.Width*World.Instance.PixelWidth - _thisCamera.Bounds.Width/2;
 				}
 
-				this._transform.Position = v2;
+				this._transform.Position = centre;
 			}
 		}
 	}

@@ -444,18 +444,18 @@ namespace LudumDare33
         
         private void SpawnBro()
         {
-            bool type = true;
-            // Next(0, 11) gives 0 to 10: six even values keep type true and five odd values make
-            // it false. Type true is therefore chosen 6 times in 11.
+            bool isMelee = true;
+            // Next(0, 11) gives 0 to 10: six even values keep isMelee true and five odd values
+            // make it false. Melee is therefore chosen 6 times in 11.
             if (ZxGame.Instance.Random.Next(0, 11) % 2 > 0)
             {
-                type = false;
+                isMelee = false;
             }
 
             GameObject bro = GameObject.Create("NEWBRO");
             bro.Tag = "bro";
             bro.AddComponent(new PhysicsComponent(bro, World.Instance));
-            AiActorComponent ai = new AiActorComponent(bro, PlayerObj, type);
+            AiActorComponent ai = new AiActorComponent(bro, PlayerObj, isMelee);
             bro.AddComponent(ai);
             // X is random within 300 pixels either side of the player, clamped to stay one tile
             // inside both world edges. The upper bound of Next is exclusive.

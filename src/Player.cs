@@ -297,7 +297,7 @@ namespace LudumDare33
         {
             float movement = 0.0f;
 
-            Vector2 _addedVelocity = new Vector2(0.0f, 0.0f);
+            Vector2 addedVelocity = new Vector2(0.0f, 0.0f);
 
             if (Input.GetKey(Keys.Left) && !_isAttacking)
             {
@@ -350,11 +350,11 @@ namespace LudumDare33
             }
 
             // Important force calc
-            _addedVelocity.X = (movement * MoveAcceleration) * deltaTime;
-            _addedVelocity.X = MathHelper.Clamp(_addedVelocity.X, -MaxMoveSpeed, MaxMoveSpeed);
+            addedVelocity.X = (movement * MoveAcceleration) * deltaTime;
+            addedVelocity.X = MathHelper.Clamp(addedVelocity.X, -MaxMoveSpeed, MaxMoveSpeed);
             
             // Add the addedVelocity to our velocity
-            _physComp.AddModifiedVelocity(_addedVelocity);
+            _physComp.AddModifiedVelocity(addedVelocity);
         }
 
         private void ProcessCooldowns(float time)

@@ -132,14 +132,14 @@ namespace LudumDare33
         public static GameObject AoeObjectFactory(Vector2 position, Vector2 size, Player creator,
                                                  int direction)
         {
-            var AoE = GameObject.Create();
-            AoE.Transform.Position = position;
-            AoE.AddComponent(new PlayerAoE(AoE, creator, direction));
-            AoE.Tag = "aoeAttack";
+            var aoe = GameObject.Create();
+            aoe.Transform.Position = position;
+            aoe.AddComponent(new PlayerAoE(aoe, creator, direction));
+            aoe.Tag = "aoeAttack";
 
             //Change horiz. size to the width of the area of the aoe.
-            AoE.Transform.Size = new Vector2(size.X, AoE.Transform.Size.Y);
-            return AoE;
+            aoe.Transform.Size = new Vector2(size.X, aoe.Transform.Size.Y);
+            return aoe;
         }
 
         #endregion Methods

@@ -88,16 +88,16 @@ namespace LudumDare33
 
         public static GameObject MeleeObjectFactory(Vector2 position, Player creator, int direction)
         {
-            var rangedAttack = GameObject.Create();
-            rangedAttack.Transform.Position = position;
-            var _physics = new PhysicsComponent(rangedAttack, World.Instance);
+            var meleeAttack = GameObject.Create();
+            meleeAttack.Transform.Position = position;
+            var physics = new PhysicsComponent(meleeAttack, World.Instance);
             // No gravity, so the hitbox stays where it was spawned.
-            _physics.ApplyGravity = false;
-            rangedAttack.AddComponent(_physics);
-            rangedAttack.AddComponent(new PlayerMeleeAttack(rangedAttack, creator, direction));
-            rangedAttack.Tag = "meleeAttack";
+            physics.ApplyGravity = false;
+            meleeAttack.AddComponent(physics);
+            meleeAttack.AddComponent(new PlayerMeleeAttack(meleeAttack, creator, direction));
+            meleeAttack.Tag = "meleeAttack";
 
-            return rangedAttack;
+            return meleeAttack;
         }
         #endregion Methods
     }
