@@ -156,15 +156,15 @@ namespace LudumDare33
             // The melee cooldown is scaled by ten here and in Update, so the bar gets a range of 4
             // rather than 0.4. Any change must keep both scalings in step.
             _meleeIcon.BaseValue = _player.MeleeCooldown * 10f;
-            _meleeIcon.SetPosition(new Vector2((float)(game.Graphics.PreferredBackBufferWidth / 2 - 135f), game.Graphics.PreferredBackBufferHeight / 2 + 150));
+            _meleeIcon.SetPosition(new Vector2(game.Graphics.PreferredBackBufferWidth / 2 - 135f, game.Graphics.PreferredBackBufferHeight / 2 + 150));
             _meleeIcon.SetSize(iconSize);
             _rangeIcon = new ProgressBar("rangeicon", "icondimmer", "uiatlas");
             _rangeIcon.BaseValue = _player.RangeCooldown;
-            _rangeIcon.SetPosition(new Vector2((float)(game.Graphics.PreferredBackBufferWidth / 2), game.Graphics.PreferredBackBufferHeight / 2 + 150));
+            _rangeIcon.SetPosition(new Vector2(game.Graphics.PreferredBackBufferWidth / 2, game.Graphics.PreferredBackBufferHeight / 2 + 150));
             _rangeIcon.SetSize(iconSize);
             _aoeIcon = new ProgressBar("supericon", "icondimmer", "uiatlas");
             _aoeIcon.BaseValue = _player.AoeCooldown;
-            _aoeIcon.SetPosition(new Vector2((float)(game.Graphics.PreferredBackBufferWidth / 2 + 135), game.Graphics.PreferredBackBufferHeight / 2 + 150));
+            _aoeIcon.SetPosition(new Vector2(game.Graphics.PreferredBackBufferWidth / 2 + 135, game.Graphics.PreferredBackBufferHeight / 2 + 150));
             _aoeIcon.SetSize(iconSize);
             _currentWaveLabel = new Label(Game1.UiFont14, "Current Wave: ");
             _currentWaveLabel.SetPosition(new Vector2(10f, _playerHealthBar.Bounds.Bottom + 10));
@@ -194,8 +194,8 @@ namespace LudumDare33
             _broBarInfo[7] = _bro8Label;
 
             // Eight bars and labels are stacked 20 pixels apart from y = 150 and kept hidden until
-            // a wave starts. The count must match the eight bros StartNewWave spawns.
-            for (int i = 0; i < 8; i++)
+            // a wave starts. StartNewWave spawns one bro per bar.
+            for (int i = 0; i < _broBars.Length; i++)
             {
                 _broBars[i] = new ProgressBar("healthbarbase", "healthbaroverlay", "uiatlas");
                 _broBars[i].SetSize(new Vector2(50f, 15f));
@@ -357,7 +357,7 @@ namespace LudumDare33
         private void ClearDeadBros()
         {
             // Hide healthbars
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < _broBars.Length; i++)
             {
                 _broBars[i].IsEnabled = false;
                 _broBarInfo[i].IsEnabled = false;
@@ -413,7 +413,7 @@ namespace LudumDare33
         private void StartNewWave()
         {
             CurrentWave++;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < _broBars.Length; i++)
             {
                 SpawnBro();
                 _broBars[i].IsEnabled = true;

@@ -121,8 +121,7 @@ namespace LudumDare33.States
         public override void Update(GameTime gameTime)
         {
             base.Update(gameTime);
-            Double elapsedTime = gameTime.ElapsedGameTime.TotalSeconds;
-            _uiManager.Update((float)elapsedTime);
+            _uiManager.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
         }
 
         /// <summary>
