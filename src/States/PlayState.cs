@@ -71,14 +71,14 @@ namespace LudumDare33.States
         {
             int pixelwidth = World.Instance.Width * World.PixelWidth;
             // Roughly one building slot per 213 pixels; three slots are dropped. A world narrower
-            // than 4*213 pixels makes buildingCount zero or less, and at exactly zero the division below
-            // throws.
+            // than 4*213 pixels makes buildingCount zero or less, and at exactly zero the division
+            // below throws.
             int buildingCount = pixelwidth / 213;
             buildingCount -= 3;
             for (int i = 0; i < buildingCount; i++)
             {
-                // Spacing is integer division: 2250 px with buildingCount 7 gives 321 px steps, each building
-                // offset 106 px, near half a 213 slot. Random.Next(0,3) picks type 0, 1 or 2.
+                // Spacing is integer division: 2250 px with buildingCount 7 gives 321 px steps, each
+                // building offset 106 px, near half a 213 slot. Random.Next(0,3) picks type 0, 1 or 2.
                 Building.BuildingFactory(new Vector2((pixelwidth / buildingCount * i) + 106, 0),ZxGame.Instance.Random.Next(0,3));
             }
         }
